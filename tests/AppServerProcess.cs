@@ -47,7 +47,10 @@ namespace KNmRdeliBD.Tests
             process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
             process.Start();
             process.BeginOutputReadLine();
-            WaitForLine("listening on " + Port);
+            if (WaitForLine("listening on " + Port))
+                return;
+            Dispose();
+            throw new InvalidOperationException("the stand-in server did not start");
         }
 
         /// <summary>
