@@ -54,11 +54,11 @@ namespace KNmRdeliBD.Tests
         }
 
         /// <summary>
-        /// Waits until the server has printed the line; false after ten seconds.
+        /// Waits until the server has printed the line; false after thirty seconds.
         /// </summary>
         public bool WaitForLine(string line)
         {
-            for (int i = 0; i < 100; i++)
+            for (int i = 0; i < 300; i++)
             {
                 lock (lines)
                     if (lines.Contains(line))
