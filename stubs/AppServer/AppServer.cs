@@ -130,15 +130,13 @@ namespace AppServer
         public object AS_GetProviderNames()
         {
             Call("AS_GetProviderNames");
-            int changed;
-            return string.Join(",", Run("SELECT name FROM sqlite_master WHERE type = 'table' ORDER BY name", new object[0], out changed).Select(r => r[0]));
+            return string.Join(",", Run("SELECT name FROM sqlite_master WHERE type = 'table' ORDER BY name", new object[0], out _).Select(r => r[0]));
         }
 
         public object AS_GetParams(string ProviderName, ref object OwnerData)
         {
             Call("AS_GetParams", ProviderName, OwnerData);
-            int changed;
-            return string.Join(",", Run("SELECT name FROM pragma_table_info(?)", new object[] { ProviderName }, out changed).Select(r => r[0]));
+            return string.Join(",", Run("SELECT name FROM pragma_table_info(?)", new object[] { ProviderName }, out _).Select(r => r[0]));
         }
 
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
@@ -146,8 +144,7 @@ namespace AppServer
             Call("AS_GetRecords", ProviderName, Count, Options, CommandText, Params, OwnerData);
             string sql = CommandText == "" ? "SELECT * FROM " + Quote(ProviderName) : CommandText;
             bool none = Params == null || (Params.Length == 1 && Text(Params[0]) == "");
-            int changed;
-            var rows = Run(sql, none ? new object[0] : Params, out changed) ?? new List<object[]>();
+            var rows = Run(sql, none ? new object[0] : Params, out _) ?? new List<object[]>();
             var sent = rows.Take(Count > 0 ? Count : rows.Count).Select(Line).ToList();
             RecsOut = sent.Count;
             return string.Join("\n", sent);
@@ -156,8 +153,7 @@ namespace AppServer
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
             Call("AS_RowRequest", ProviderName, Row, RequestType, OwnerData);
-            int changed;
-            return string.Join("\n", Run("SELECT * FROM " + Quote(ProviderName) + " WHERE rowid = ?", new[] { Row }, out changed).Select(Line));
+            return string.Join("\n", Run("SELECT * FROM " + Quote(ProviderName) + " WHERE rowid = ?", new[] { Row }, out _).Select(Line));
         }
 
         public object AS_DataRequest(string ProviderName, object[] Data)
@@ -169,8 +165,7 @@ namespace AppServer
         public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
         {
             Call("AS_Execute", ProviderName, CommandText, Params, OwnerData);
-            int changed;
-            Run(CommandText, Params == null ? new object[0] : new[] { Params }, out changed);
+            Run(CommandText, Params == null ? new object[0] : new[] { Params }, out _);
         }
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
@@ -182,8 +177,7 @@ namespace AppServer
                 var values = line.Split('\t');
                 try
                 {
-                    int changed;
-                    Run("INSERT INTO " + Quote(ProviderName) + " VALUES (" + string.Join(", ", values.Select(v => "?")) + ")", values, out changed);
+                    Run("INSERT INTO " + Quote(ProviderName) + " VALUES (" + string.Join(", ", values.Select(v => "?")) + ")", values, out _);
                 }
                 catch (SqliteException e)
                 {
