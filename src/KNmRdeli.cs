@@ -53,7 +53,7 @@ namespace KNmRdeliBD
         private void InicializaServer()
         {
             // Needs Set_Appserver and ProgramLogin to have run once, because it reuses their saved
-            // values. The old channel is replaced without being closed.
+            // values. Set_Appserver closes the old channel, or aborts it when that fails.
             Set_Appserver(g_valueA, g_valueB);
             // ProgramLogin returns 0 when the login itself cannot reach the server, so that case
             // does not throw here. The retried call then fails on its own.
@@ -76,7 +76,17 @@ namespace KNmRdeliBD
             g_valueB = valueB;
 
             // The stored parameters are updated before the channel is built. If the wrapper
-            // throws, the new values are kept anyway.
+            // throws, the new values are kept anyway. The old channel is closed first, so its
+            // session does not stay open on the server. Close throws on a lost connection, which
+            // is not always faulted, so that channel is aborted.
+            try
+            {
+                Dispose();
+            }
+            catch (Exception)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<KNmRdeliBD.ServiceReference.IAppService>(valueA, valueB).Channel;
         }
 

@@ -25,6 +25,14 @@ namespace KNmRdeliBD.Tests
             Assert.Equal(0, client.ProgramLogin(new object[] { AppServerProcess.User, AppServerProcess.Password }, out object data, out string error));
             Assert.Equal(new object[] { AppServerProcess.User }, data);
             Assert.Equal("", error);
+
+            // Connecting again releases the channel before it: the stand-in takes ten sessions at most.
+            for (int i = 0; i < 10; i++)
+            {
+                client.Set_Appserver("localhost", server.Port);
+                Assert.Equal(0, client.ProgramLogin(new object[] { AppServerProcess.User, AppServerProcess.Password }, out _, out error));
+                Assert.Equal("", error);
+            }
         }
 
         [Fact]
