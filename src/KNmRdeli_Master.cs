@@ -29,7 +29,7 @@ namespace KNmRdeliBD
             {
                 throw new COMException(fe.Message);
             }
-            catch (CommunicationException CE)
+            catch (CommunicationException)
             {
                 // Reconnects, logs in again and retries once. A second failure is thrown from
                 // inside the catch, so the later catch blocks do not wrap it.
@@ -39,7 +39,7 @@ namespace KNmRdeliBD
                 return (Response == null) ? DBNull.Value : Response;
 
             }
-            catch (TimeoutException TE)
+            catch (TimeoutException)
             {
                 // A timeout is retried the same way. The first apply may still have reached the
                 // server before the timeout.
@@ -88,7 +88,7 @@ namespace KNmRdeliBD
             {
                 throw new COMException(fe.Message);
             }
-            catch (CommunicationException CE)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 // The same param array is sent again. Any changes the first call made to it
@@ -98,7 +98,7 @@ namespace KNmRdeliBD
                 return oResponse;
 
             }
-            catch (TimeoutException TE)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object oResponse = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
@@ -132,7 +132,7 @@ namespace KNmRdeliBD
             {
                 throw new COMException(fe.Message);
             }
-            catch (CommunicationException CE)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 // Unlike AS_ApplyUpdates and AS_GetRecords, a timeout here is not retried and goes
@@ -162,7 +162,7 @@ namespace KNmRdeliBD
             {
                 throw new COMException(fe.Message);
             }
-            catch (CommunicationException CE)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 // Communication failures are retried once after logging in again. Timeouts are
@@ -190,7 +190,7 @@ namespace KNmRdeliBD
             {
                 throw new COMException(fe.Message);
             }
-            catch (CommunicationException CE)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -216,7 +216,7 @@ namespace KNmRdeliBD
             {
                 throw new COMException(fe.Message);
             }
-            catch (CommunicationException CE)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -293,10 +293,10 @@ namespace KNmRdeliBD
                 p_txtError = CE.Message;
                 return 0;
             }
-            catch (TimeoutException CE)
+            catch (TimeoutException TE)
             {
                 p_data_out = 0;
-                p_txtError = CE.Message;
+                p_txtError = TE.Message;
                 return 0;
             }
             catch (Exception Ex)
@@ -502,7 +502,7 @@ namespace KNmRdeliBD
 
                 throw new COMException(fe.Message);
             }
-            catch (CommunicationException CE)
+            catch (CommunicationException)
             {
                 // Reconnects, logs in again and runs the SQL once more. If the first attempt
                 // reached the server, the statement may run twice.
@@ -514,7 +514,7 @@ namespace KNmRdeliBD
                 pDataOUT = _pDataOUT;
                 return result;
             }
-            catch (TimeoutException TE)
+            catch (TimeoutException)
             {
                 // Same as the communication case. A failure in the retry escapes unwrapped, not as
                 // a COMException.
