@@ -26,7 +26,7 @@ namespace KNmRdeliBD
         /// Text appended to the COM error when a call fails by timeout or communication and is not
         /// retried.
         /// </summary>
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string InactivityMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         /// <summary>
         /// Login input saved by ProgramLogin and sent again on every reconnect. It must be set
         /// before any reconnect is attempted.

@@ -144,7 +144,7 @@ namespace KNmRdeliBD
             {
                 // The message is the exception type name followed by the inactivity text, with no
                 // separator.
-                throw new COMException(TE.GetType().FullName + Message);
+                throw new COMException(TE.GetType().FullName + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -172,7 +172,7 @@ namespace KNmRdeliBD
             }
             catch (TimeoutException TE)
             {
-                throw new COMException(TE.GetType().FullName + Message);
+                throw new COMException(TE.GetType().FullName + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -198,7 +198,7 @@ namespace KNmRdeliBD
             }
             catch (TimeoutException TE)
             {
-                throw new COMException(TE.GetType().FullName + Message);
+                throw new COMException(TE.GetType().FullName + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -224,7 +224,7 @@ namespace KNmRdeliBD
             }
             catch (TimeoutException TE)
             {
-                throw new COMException(TE.GetType().FullName + Message);
+                throw new COMException(TE.GetType().FullName + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -250,7 +250,7 @@ namespace KNmRdeliBD
             }
             catch (TimeoutException TE)
             {
-                throw new COMException(TE.GetType().FullName + Message);
+                throw new COMException(TE.GetType().FullName + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -334,11 +334,11 @@ namespace KNmRdeliBD
             {
                 // Unlike the data-provider calls, Generic does not reconnect. The caller receives
                 // the type name plus the inactivity message.
-                throw new COMException(CE.GetType().FullName + Message);
+                throw new COMException(CE.GetType().FullName + InactivityMessage);
             }
             catch (TimeoutException TE)
             {
-                throw new COMException(TE.GetType().FullName + Message);
+                throw new COMException(TE.GetType().FullName + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -360,11 +360,11 @@ namespace KNmRdeliBD
             {
                 // The server date is not retried. A lost session is reported as an inactivity
                 // error.
-                throw new COMException(CE.GetType().FullName + "  " + Message);
+                throw new COMException(CE.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException TE)
             {
-                throw new COMException(TE.GetType().FullName + "  " + Message);
+                throw new COMException(TE.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -384,11 +384,11 @@ namespace KNmRdeliBD
             }
             catch (CommunicationException CE)
             {
-                throw new COMException(CE.GetType().FullName + "  " + Message);
+                throw new COMException(CE.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException TE)
             {
-                throw new COMException(TE.GetType().FullName + "  " + Message);
+                throw new COMException(TE.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -414,11 +414,11 @@ namespace KNmRdeliBD
             }
             catch (CommunicationException CE)
             {
-                throw new COMException(CE.GetType().FullName + "  " + Message);
+                throw new COMException(CE.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException TE)
             {
-                throw new COMException(TE.GetType().FullName + "  " + Message);
+                throw new COMException(TE.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -442,11 +442,11 @@ namespace KNmRdeliBD
             }
             catch (CommunicationException CE)
             {
-                throw new COMException(CE.GetType().FullName + "  " + Message);
+                throw new COMException(CE.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException TE)
             {
-                throw new COMException(TE.GetType().FullName + "  " + Message);
+                throw new COMException(TE.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -469,11 +469,11 @@ namespace KNmRdeliBD
             }
             catch (CommunicationException CE)
             {
-                throw new COMException(CE.GetType().FullName + "  " + Message);
+                throw new COMException(CE.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException TE)
             {
-                throw new COMException(TE.GetType().FullName + "  " + Message);
+                throw new COMException(TE.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception e)
             {
