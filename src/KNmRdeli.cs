@@ -87,7 +87,7 @@ namespace KNmRdeliBD
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new ServiceWrapper<KNmRdeliBD.ServiceReference.IAppService>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IAppService>(valueA, valueB).Channel;
         }
 
         /// <summary>
@@ -99,7 +99,7 @@ namespace KNmRdeliBD
             {
                 // Calling Close on a faulted channel throws, so a faulted channel is aborted
                 // instead.
-                if (((IClientChannel)com).State == System.ServiceModel.CommunicationState.Faulted)
+                if (((IClientChannel)com).State == CommunicationState.Faulted)
                     ((IClientChannel)com).Abort();
                 else
                     ((IClientChannel)com).Close();
