@@ -66,9 +66,8 @@ namespace KNmRdeliBD
                 Params = "";
 
             object[] param;
-            // The DBNull test is redundant after the replacement above. Only a real object array
-            // is passed through unchanged.
-            if ((Params is object[]) && !(Params is DBNull))
+            // Only a real object array is passed through unchanged.
+            if (Params is object[])
                 param = (object[])Params;
             else
             {
@@ -433,8 +432,7 @@ namespace KNmRdeliBD
                 // A DBNull input is not replaced here, so it fails the cast and is reported as a
                 // COMException.
                 object[] _pDataIN = (object[])pDataIN;
-                int Res = com.GenerarRMT(_pDataIN);
-                return Res;
+                return com.GenerarRMT(_pDataIN);
             }
             catch (FaultException fe)
             {
