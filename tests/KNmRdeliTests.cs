@@ -5,13 +5,13 @@ using Xunit;
 namespace KNmRdeliBD.Tests
 {
     /// <summary>
-    /// One test per job, each through KNmRdeli as a client uses it, against one stand-in server.
+    /// Each test drives KNmRdeli as a client uses it, against one stand-in server.
     /// </summary>
-    public class JobTests : IClassFixture<AppServerProcess>
+    public class KNmRdeliTests : IClassFixture<AppServerProcess>
     {
         readonly AppServerProcess server;
 
-        public JobTests(AppServerProcess server)
+        public KNmRdeliTests(AppServerProcess server)
         {
             this.server = server;
         }
@@ -40,9 +40,9 @@ namespace KNmRdeliBD.Tests
         {
             using var client = server.Login();
 
-            client.EjecutarSQL(new object[] { "CREATE TABLE sql_job (id, name)" }, out _, out _);
-            Assert.Equal(1, client.EjecutarSQL(new object[] { "INSERT INTO sql_job VALUES (?, ?)", 1, "uno" }, out _, out _));
-            Assert.Equal(1, client.EjecutarSQL(new object[] { "SELECT name FROM sql_job WHERE id = ?", 1 }, out object rows, out string error));
+            client.EjecutarSQL(new object[] { "CREATE TABLE sql_test (id, name)" }, out _, out _);
+            Assert.Equal(1, client.EjecutarSQL(new object[] { "INSERT INTO sql_test VALUES (?, ?)", 1, "uno" }, out _, out _));
+            Assert.Equal(1, client.EjecutarSQL(new object[] { "SELECT name FROM sql_test WHERE id = ?", 1 }, out object rows, out string error));
             Assert.Equal(new object[] { "uno" }, rows);
             Assert.Equal("", error);
         }
@@ -51,33 +51,33 @@ namespace KNmRdeliBD.Tests
         public void ReadProviderData()
         {
             using var client = server.Login();
-            client.EjecutarSQL(new object[] { "CREATE TABLE read_job (id, name)" }, out _, out _);
-            client.EjecutarSQL(new object[] { "INSERT INTO read_job VALUES (1, 'uno'), (2, 'dos')" }, out _, out _);
+            client.EjecutarSQL(new object[] { "CREATE TABLE read_test (id, name)" }, out _, out _);
+            client.EjecutarSQL(new object[] { "INSERT INTO read_test VALUES (1, 'uno'), (2, 'dos')" }, out _, out _);
             object owner = null, parameters = DBNull.Value;
 
-            Assert.Contains("read_job", ((string)client.AS_GetProviderNames()).Split(','));
-            Assert.Equal("id,name", client.AS_GetParams("read_job", ref owner));
-            Assert.Equal("1\tuno\n2\tdos", client.AS_GetRecords("read_job", 0, out int recsOut, 0, null, ref parameters, ref owner));
+            Assert.Contains("read_test", ((string)client.AS_GetProviderNames()).Split(','));
+            Assert.Equal("id,name", client.AS_GetParams("read_test", ref owner));
+            Assert.Equal("1\tuno\n2\tdos", client.AS_GetRecords("read_test", 0, out int recsOut, 0, null, ref parameters, ref owner));
             Assert.Equal(2, recsOut);
             parameters = 1;
-            Assert.Equal("uno", client.AS_GetRecords("read_job", 1, out recsOut, 0, "SELECT name FROM read_job WHERE id >= ?", ref parameters, ref owner));
+            Assert.Equal("uno", client.AS_GetRecords("read_test", 1, out recsOut, 0, "SELECT name FROM read_test WHERE id >= ?", ref parameters, ref owner));
             Assert.Equal(1, recsOut);
             Assert.Equal("", parameters);
-            Assert.Equal("2\tdos", client.AS_RowRequest("read_job", 2, 0, ref owner));
-            Assert.Equal("a,1", client.AS_DataRequest("read_job", new object[] { "a", 1 }));
+            Assert.Equal("2\tdos", client.AS_RowRequest("read_test", 2, 0, ref owner));
+            Assert.Equal("a,1", client.AS_DataRequest("read_test", new object[] { "a", 1 }));
         }
 
         [Fact]
         public void WriteProviderData()
         {
             using var client = server.Login();
-            client.EjecutarSQL(new object[] { "CREATE TABLE write_job (id, name)" }, out _, out _);
+            client.EjecutarSQL(new object[] { "CREATE TABLE write_test (id, name)" }, out _, out _);
             object owner = null, id = "1";
 
-            Assert.Equal(DBNull.Value, client.AS_ApplyUpdates("write_job", "1\tuno\n2\tdos", 0, out int errors, ref owner));
+            Assert.Equal(DBNull.Value, client.AS_ApplyUpdates("write_test", "1\tuno\n2\tdos", 0, out int errors, ref owner));
             Assert.Equal(0, errors);
-            client.AS_Execute("write_job", "DELETE FROM write_job WHERE id = ?", ref id, ref owner);
-            client.EjecutarSQL(new object[] { "SELECT name FROM write_job" }, out object rows, out _);
+            client.AS_Execute("write_test", "DELETE FROM write_test WHERE id = ?", ref id, ref owner);
+            client.EjecutarSQL(new object[] { "SELECT name FROM write_test" }, out object rows, out _);
             Assert.Equal(new object[] { "dos" }, rows);
         }
 
